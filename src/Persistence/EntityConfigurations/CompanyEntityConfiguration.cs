@@ -1,5 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using System;
+using TestMaker.Identity.Constants;
 using TestMaker.Identity.Persistence.Entities;
 using TestMaker.Identity.Persistence.Constants;
 
@@ -24,6 +26,15 @@ namespace TestMaker.Identity.Persistence.EntityConfigurations
             builder.Property(x => x.Name)
                 .IsRequired()
                 .HasMaxLength(255);
+
+            // The default company owns the seeded accounts, so it exists and is active from the start.
+            builder.HasData(new CompanyEntity
+            {
+                Id = DefaultCompanyConstants.Id,
+                Name = DefaultCompanyConstants.Name,
+                CreatedAt = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc),
+                Status = CompanyStatus.Active
+            });
         }
     }
 }

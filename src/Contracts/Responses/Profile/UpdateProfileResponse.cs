@@ -1,6 +1,5 @@
 using TestMaker.Framework.Web;
 using TestMaker.Identity.Contracts.Models.Account;
-using TestMaker.Identity.Contracts.Models.Profile;
 
 namespace TestMaker.Identity.Contracts.Responses.Profile
 {

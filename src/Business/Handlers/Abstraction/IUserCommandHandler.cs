@@ -1,0 +1,13 @@
+using MediatR;
+using TestMaker.Identity.Contracts.Requests.User;
+using TestMaker.Identity.Contracts.Responses.User;
+
+namespace TestMaker.Identity.Business.Handlers.Abstraction
+{
+    public interface IUserCommandHandler :
+        IRequestHandler<PassiveUserRequest, PassiveUserResponse>,
+        IRequestHandler<ActivateUserRequest, ActivateUserResponse>,
+        IRequestHandler<GeneratePasswordResetTokenRequest, GeneratePasswordResetTokenResponse>
+    {
+    }
+}

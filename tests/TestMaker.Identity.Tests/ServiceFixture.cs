@@ -1,0 +1,94 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text.Json;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using TestMaker.Identity.Config;
+using TestMaker.Identity.Contexts;
+using Xunit;
+
+namespace TestMaker.Identity.Tests
+{
+    /// <summary>
+    /// Runs the real Program on Kestrel over HTTPS, so that the Secure cookies travel, against a
+    /// PostgreSQL database of its own that every run starts empty.
+    /// </summary>
+    public class ServiceFixture : IDisposable
+    {
+        private const string ConnectionString = "Host=127.0.0.1;Port=5432;Database=testmaker_identity_tests;Username=postgres;Password=postgres";
+
+        private readonly WebApplicationFactory<Program> _factory;
+        private readonly Uri _baseAddress;
+
+        public const string AdminEmail = "admin@sample-school.example";
+
+        public IdentityConfig IdentityConfig { get; }
+
+        public ServiceFixture()
+        {
+            using (var context = new TestMakerIdentityDbContext(new DbContextOptionsBuilder().UseNpgsql(ConnectionString).Options))
+            {
+                context.Database.EnsureDeleted();
+            }
+
+            using var key = RSA.Create(2048);
+            var certificate = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+                .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+
+            _factory = new WebApplicationFactory<Program>()
+                .WithWebHostBuilder(builder => builder.UseSetting("ConnectionStrings:Identity", ConnectionString));
+            _factory.UseKestrel(options => options.Listen(IPAddress.Loopback, 0, listen => listen.UseHttps(certificate)));
+            _factory.StartServer();
+
+            _baseAddress = new Uri(_factory.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First());
+            IdentityConfig = _factory.Services.GetRequiredService<IdentityConfig>();
+        }
+
+        public HttpClient CreateClient(CookieContainer cookies = null)
+        {
+            return new HttpClient(new HttpClientHandler
+            {
+                CookieContainer = cookies ?? new CookieContainer(),
+                ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator
+            })
+            {
+                BaseAddress = _baseAddress
+            };
+        }
+
+        public Task<HttpResponseMessage> Login(HttpClient client, string email, string password)
+        {
+            return client.PostAsJsonAsync("api/v1/accounts/login", new { email, password });
+        }
+
+        public async Task<HttpClient> LoginAsAdmin(CookieContainer cookies = null)
+        {
+            var client = CreateClient(cookies);
+            Assert.True((await Body(await Login(client, AdminEmail, IdentityConfig.DefaultAdminPassword))).GetProperty("succeeded").GetBoolean());
+
+            return client;
+        }
+
+        public static Task<JsonElement> Body(HttpResponseMessage response)
+        {
+            return response.Content.ReadFromJsonAsync<JsonElement>();
+        }
+
+        public void Dispose()
+        {
+            _factory.Dispose();
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+        public const string Name = "service";
+    }
+}
