@@ -31,6 +31,7 @@ namespace TestMaker.Identity
 
             services.AddDefaultIdentity<TestMakerUserEntity>(options => options.SignIn.RequireConfirmedAccount = false)
                     .AddRoles<IdentityRole>()
+                    .AddClaimsPrincipalFactory<TestMakerUserClaimsPrincipalFactory>()
                     .AddEntityFrameworkStores<TContext>();
 
             // The fallback policy makes every endpoint require an authenticated user unless it

@@ -9,8 +9,8 @@ namespace TestMaker.Identity.Constants
         public static readonly DefaultUser SysAdmin = new DefaultUser
         {
             Id = "f26767a8-21b0-4837-9f17-f7d1439fefcd",
-            Email = "sys-admin",
-            UserName = "sys-admin",
+            Email = "sys-admin@sample-school.example",
+            UserName = "sys-admin@sample-school.example",
             FirstName = "Sys",
             LastName = "Admin",
         };

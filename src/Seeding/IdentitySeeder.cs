@@ -57,11 +57,11 @@ namespace TestMaker.Identity.Seeding
 
         private async Task SeedUsers()
         {
-            await SeedUser(DefaultUserConstants.SysAdmin, _identityConfig.SysAdminPassword);
-            await SeedUser(DefaultUserConstants.Admin, _identityConfig.DefaultAdminPassword);
+            await SeedUser(DefaultUserConstants.SysAdmin, _identityConfig.SysAdminPassword, RoleConstants.SysAdmin);
+            await SeedUser(DefaultUserConstants.Admin, _identityConfig.DefaultAdminPassword, RoleConstants.CompanyAdmin);
         }
 
-        private async Task SeedUser(DefaultUser defaultUser, string pwd)
+        private async Task SeedUser(DefaultUser defaultUser, string pwd, string roleName)
         {
             // Existence is decided by e-mail, so an account whose e-mail has changed is created
             // again on the next run.
@@ -85,8 +85,13 @@ namespace TestMaker.Identity.Seeding
                 };
 
                 // The password must meet the configured rules; if it does not, CreateAsync returns
-                // a failed result and no user is created.
-                await _userManager.CreateAsync(sysAdmin, pwd);
+                // a failed result and no user is created. Only an account created here gets its role,
+                // so a later run changes nothing.
+                var result = await _userManager.CreateAsync(sysAdmin, pwd);
+                if (result.Succeeded)
+                {
+                    await _userManager.AddToRoleAsync(sysAdmin, roleName);
+                }
             }
         }
     }

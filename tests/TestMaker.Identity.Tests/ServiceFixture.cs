@@ -2,11 +2,13 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using TestMaker.Identity.Config;
@@ -28,7 +30,11 @@ namespace TestMaker.Identity.Tests
 
         public const string AdminEmail = "admin@sample-school.example";
 
+        public const string UserPassword = "User#2026";
+
         public IdentityConfig IdentityConfig { get; }
+
+        public IServiceProvider Services => _factory.Services;
 
         public ServiceFixture()
         {
@@ -73,6 +79,37 @@ namespace TestMaker.Identity.Tests
             Assert.True((await Body(await Login(client, AdminEmail, IdentityConfig.DefaultAdminPassword))).GetProperty("succeeded").GetBoolean());
 
             return client;
+        }
+
+        /// <summary>
+        /// Without names, the e-mail is the first name, so that no two users tie in the list's order.
+        /// </summary>
+        public static Task<HttpResponseMessage> Register(HttpClient admin, string email, string firstName = null, string lastName = "Last")
+        {
+            return admin.PostAsJsonAsync("api/v1/users/new", new { email, firstName = firstName ?? email, lastName });
+        }
+
+        public static Task<HttpResponseMessage> ResetPassword(HttpClient client, string email, string password, string token)
+        {
+            return client.PutAsJsonAsync("api/v1/password/reset-pwd/" + Base64Url(email), new { email, password, token = Base64Url(token) });
+        }
+
+        /// <summary>
+        /// Registers a user and sets its first password with the registration's reset token; gives
+        /// back the user's id.
+        /// </summary>
+        public static async Task<string> CreateActiveUser(HttpClient admin, string email)
+        {
+            var registered = await Body(await Register(admin, email));
+            var reset = await Body(await ResetPassword(admin, email, UserPassword, registered.GetProperty("passwordResetToken").GetString()));
+            Assert.True(reset.GetProperty("succeeded").GetBoolean());
+
+            return registered.GetProperty("data").GetProperty("id").GetString();
+        }
+
+        public static string Base64Url(string text)
+        {
+            return WebEncoders.Base64UrlEncode(Encoding.UTF8.GetBytes(text));
         }
 
         public static Task<JsonElement> Body(HttpResponseMessage response)

@@ -7,8 +7,7 @@ namespace TestMaker.Identity.Business.Validators.Account
     {
         public LoginRequestValidator()
         {
-            // Only presence is checked, not format, so non-address user names like the system
-            // admin's still pass.
+            // Only presence is checked, not format; the built-in accounts sign in with their e-mail.
             RuleFor(x => x.Email).NotEmpty();
             RuleFor(w => w.Password).NotEmpty();
 
