@@ -5,7 +5,8 @@ using TestMaker.Identity.Contracts.Responses.Profile;
 namespace TestMaker.Identity.Business.Handlers.Abstraction
 {
     public interface IProfileCommandHandler :
-        IRequestHandler<UpdateProfileRequest, UpdateProfileResponse>
+        IRequestHandler<UpdateProfileRequest, UpdateProfileResponse>,
+        IRequestHandler<ChangeMailRequest, ChangeMailResponse>
     {
     }
 }

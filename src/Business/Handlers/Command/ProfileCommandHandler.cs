@@ -14,8 +14,8 @@ using TestMaker.Identity.Persistence.Entities;
 namespace TestMaker.Identity.Business.Handlers.Command
 {
     /// <summary>
-    /// Updates the signed-in user's own name; the target user is always the caller, so no user id
-    /// is taken from the request.
+    /// Updates the signed-in user's own name and e-mail; the target user is always the caller, so no
+    /// user id is taken from the request.
     /// </summary>
     public class ProfileCommandHandler : IProfileCommandHandler
     {
@@ -56,6 +56,33 @@ namespace TestMaker.Identity.Business.Handlers.Command
             };
 
             return responseModel;
+        }
+
+        public async Task<ChangeMailResponse> Handle(ChangeMailRequest request, CancellationToken cancellationToken)
+        {
+            var user = await _userManager.GetUserAsync(_contextAccessor.HttpContext.User);
+            if (user is null)
+            {
+                throw new ResourceNotFoundException("User not found.");
+            }
+
+            // The new address is stored unconfirmed; the token confirms it.
+            var result = await _userManager.SetEmailAsync(user, request.NewMail);
+            if (!result.Succeeded)
+            {
+                return new ChangeMailResponse
+                {
+                    Errors = result.Errors.Select(w => w.Description).ToArray(),
+                    Message = "Email change failed",
+                    Succeeded = false
+                };
+            }
+
+            return new ChangeMailResponse
+            {
+                EmailVerificationToken = await _userManager.GenerateEmailConfirmationTokenAsync(user),
+                Succeeded = true
+            };
         }
     }
 }
