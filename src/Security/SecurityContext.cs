@@ -31,8 +31,6 @@ namespace TestMaker.Security
                 return new UserAudienceModel
                 {
                     Id = principal.FindFirstValue(ClaimTypes.NameIdentifier),
-                    UserName = principal.FindFirstValue(ClaimTypes.Name),
-                    Email = principal.FindFirstValue(ClaimTypes.Email),
                     CompanyId = Guid.Parse(principal.FindFirstValue(JwtCustomClaimNames.CompanyId))
                 };
             }
