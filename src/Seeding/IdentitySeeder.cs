@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Identity;
@@ -85,13 +86,16 @@ namespace TestMaker.Identity.Seeding
                 };
 
                 // The password must meet the configured rules; if it does not, CreateAsync returns
-                // a failed result and no user is created. Only an account created here gets its role,
-                // so a later run changes nothing.
+                // a failed result, no user is created and seeding stops with Identity's errors. Only
+                // an account created here gets its role, so a later run changes nothing.
                 var result = await _userManager.CreateAsync(sysAdmin, pwd);
-                if (result.Succeeded)
+                if (!result.Succeeded)
                 {
-                    await _userManager.AddToRoleAsync(sysAdmin, roleName);
+                    throw new InvalidOperationException($"Seeding {defaultUser.Email} failed: "
+                        + string.Join(" ", result.Errors.Select(w => w.Description)));
                 }
+
+                await _userManager.AddToRoleAsync(sysAdmin, roleName);
             }
         }
     }

@@ -98,11 +98,15 @@ namespace TestMaker.Identity.Tests
         {
             var cookies = new CookieContainer();
             var client = await _fixture.LoginAsAdmin(cookies);
+            var copy = new CookieContainer();
+            copy.Add(cookies.GetAllCookies());
 
             var body = await Body(await client.PostAsync("api/v1/accounts/logout", null));
 
             Assert.True(body.GetProperty("succeeded").GetBoolean());
             Assert.Empty(cookies.GetAllCookies());
+            var refreshWithCopy = await _fixture.CreateClient(copy).PostAsync("api/v1/accounts/refresh-token", null);
+            Assert.Equal(HttpStatusCode.Unauthorized, refreshWithCopy.StatusCode);
             var after = await client.PutAsJsonAsync("api/v1/profiles", new { firstName = "A", lastName = "B" });
             Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
         }

@@ -1,5 +1,8 @@
 using System.Net;
 using System.Net.Http.Json;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using TestMaker.Identity.Contexts;
 using TestMaker.Identity.Persistence.Entities;
@@ -68,17 +71,21 @@ namespace TestMaker.Identity.Tests
         {
             var admin = await _fixture.LoginAsAdmin();
             var otherCompanyId = Guid.NewGuid();
+            var id = Guid.NewGuid().ToString();
             using (var scope = _fixture.Services.CreateScope())
             {
                 var context = scope.ServiceProvider.GetRequiredService<TestMakerIdentityDbContext>();
                 context.Companies.Add(new CompanyEntity { Id = otherCompanyId, Name = "Other", CreatedAt = DateTime.UtcNow, Status = CompanyStatus.Active });
+                context.Users.Add(new TestMakerUserEntity { Id = id, UserName = "other.company@sample-school.example", Email = "other.company@sample-school.example",
+                    FirstName = "Other", LastName = "Company", Status = UserStatus.Active, CompanyId = otherCompanyId });
                 context.SaveChanges();
             }
             var registered = await Body(await admin.PostAsJsonAsync("api/v1/users/new",
-                new { email = "other.company@sample-school.example", firstName = "Other", lastName = "Company", companyId = otherCompanyId }));
-            var id = registered.GetProperty("data").GetProperty("id").GetString();
+                new { email = "into.other.company@sample-school.example", firstName = "Into", lastName = "Other", companyId = otherCompanyId }));
+            var registeredId = registered.GetProperty("data").GetProperty("id").GetString();
 
             var all = await Body(await admin.GetAsync("api/v1/users?skip=0&take=1000"));
+            Assert.Contains(all.GetProperty("data").EnumerateArray(), w => w.GetProperty("id").GetString() == registeredId);
             Assert.DoesNotContain(all.GetProperty("data").EnumerateArray(), w => w.GetProperty("id").GetString() == id);
             Assert.Equal(HttpStatusCode.NotFound, (await admin.PutAsync("api/v1/users/reset-pwd-token/" + id, null)).StatusCode);
             Assert.Equal(HttpStatusCode.NotFound, (await admin.DeleteAsync("api/v1/users/" + id)).StatusCode);
@@ -109,6 +116,10 @@ namespace TestMaker.Identity.Tests
             Assert.Equal("User already passive", (await Body(await admin.DeleteAsync("api/v1/users/" + id))).GetProperty("message").GetString());
             var refused = await Body(await _fixture.Login(client, "passive.user@sample-school.example", UserPassword));
             Assert.Equal("User is not active", refused.GetProperty("message").GetString());
+            var token = (await Body(await admin.PutAsync("api/v1/users/reset-pwd-token/" + id, null))).GetProperty("token").GetString();
+            Assert.True((await Body(await ResetPassword(client, "passive.user@sample-school.example", UserPassword, token))).GetProperty("succeeded").GetBoolean());
+            var stillRefused = await Body(await _fixture.Login(client, "passive.user@sample-school.example", UserPassword));
+            Assert.Equal("User is not active", stillRefused.GetProperty("message").GetString());
 
             Assert.True((await Body(await admin.PutAsync("api/v1/users/activate/" + id, null))).GetProperty("succeeded").GetBoolean());
             Assert.Equal("User already active", (await Body(await admin.PutAsync("api/v1/users/activate/" + id, null))).GetProperty("message").GetString());
@@ -138,6 +149,23 @@ namespace TestMaker.Identity.Tests
 
             Assert.True(body.GetProperty("succeeded").GetBoolean());
             Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync("api/v1/users?skip=0&take=10")).StatusCode);
+        }
+
+        [Fact]
+        public void Start_FailsWhenASeededPasswordBreaksTheRules()
+        {
+            const string connectionString = "Host=127.0.0.1;Port=5432;Database=testmaker_identity_seed_tests;Username=postgres;Password=postgres";
+            using (var context = new TestMakerIdentityDbContext(new DbContextOptionsBuilder().UseNpgsql(connectionString).Options))
+            {
+                context.Database.EnsureDeleted();
+            }
+            using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder => builder
+                .UseSetting("ConnectionStrings:Identity", connectionString)
+                .UseSetting("Identity:SysAdminPassword", "short"));
+
+            var error = Assert.ThrowsAny<Exception>(() => factory.Services);
+
+            Assert.Contains("sys-admin@sample-school.example", error.Message);
         }
     }
 }

@@ -40,7 +40,9 @@ namespace TestMaker.Identity.Business.Handlers.Command
 
         public async Task<RegisterResponse> Handle(RegisterRequest request, CancellationToken cancellationToken)
         {
-            if(!request.CompanyId.HasValue 
+            // A signed-in caller registers users into its own company only.
+            if(_securityContext.CurrentUser != null
+                || !request.CompanyId.HasValue 
                 || request.CompanyId == Guid.Empty)
                 request.CompanyId = _securityContext.CurrentUser?.CompanyId;
             
@@ -278,6 +280,17 @@ namespace TestMaker.Identity.Business.Handlers.Command
         public async Task<LogoutResponse> Handle(LogoutRequest request, CancellationToken cancellationToken)
         {
             await _signInManager.SignOutAsync();
+
+            // Revokes the user's refresh tokens, so that no copy of one can be used after logout.
+            var userId = _securityContext.CurrentUser?.Id;
+            var refreshTokens = await _dbContext.RefreshTokens.Where(w => w.UserId == userId).ToListAsync(cancellationToken);
+            foreach (var token in refreshTokens)
+            {
+                token.InvalidatedAt = DateTime.UtcNow;
+                token.InvalidatorIpAddress = _securityContext.RemoteIpAddress;
+            }
+
+            await _dbContext.SaveChangesAsync(cancellationToken);
 
             return new LogoutResponse
             {

@@ -34,9 +34,13 @@ public class PasswordCommandHandler : IPasswordCommandHandler
 
         if (result.Succeeded)
         {
-            user.Status = UserStatus.Active;
+            // A passive user stays passive; only an admin's activation makes it active again.
+            if (user.Status != UserStatus.Passive)
+            {
+                user.Status = UserStatus.Active;
+                user.LastStatusChangeDate = DateTime.UtcNow;
+            }
             user.SetPasswordDate = DateTime.UtcNow;
-            user.LastStatusChangeDate = DateTime.UtcNow;
 
             await _userManager.UpdateAsync(user);
 
