@@ -40,10 +40,10 @@ namespace TestMaker.Identity.Seeding
 
         private async Task SeedRoles()
         {
-            await SeedRole("sys-admin");
-            await SeedRole("company-admin");
-            await SeedRole("editor");
-            await SeedRole("teacher");
+            await SeedRole(RoleConstants.SysAdmin);
+            await SeedRole(RoleConstants.CompanyAdmin);
+            await SeedRole(RoleConstants.Editor);
+            await SeedRole(RoleConstants.Teacher);
         }
 
         private async Task SeedRole(string roleName)

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.IdentityModel.Tokens;
 using System.Security.Claims;
 using System.Threading.Tasks;
+using TestMaker.Identity.Constants;
 using TestMaker.Identity.Contracts.Models.Account;
 using TestMaker.Identity.Contracts.Requests.Account;
 using TestMaker.Identity.Contracts.Requests.User;
@@ -19,7 +20,7 @@ namespace TestMaker.Identity.Api.Controllers
     /// </summary>
     [Route("api/v1/[controller]")]
     [ApiController]
-    [Authorize(Roles = "company-admin")]
+    [Authorize(Roles = RoleConstants.CompanyAdmin)]
     public class UsersController : Controller
     {
         private readonly IMediator _mediator;
