@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
+using TestMaker.Identity.Persistence.Constants;
 using TestMaker.Identity.Persistence.Entities;
 using TestMaker.Identity.Persistence.EntityConfigurations;
 
@@ -27,7 +28,7 @@ namespace TestMaker.Identity.Contexts
 
             // Every table without an explicit schema goes under "identity" instead of the provider
             // default.
-            modelBuilder.HasDefaultSchema("identity");
+            modelBuilder.HasDefaultSchema(IdentityTableConstants.SchemaName);
 
             modelBuilder.ApplyConfiguration(new RefreshTokenEntityConfiguration());
             modelBuilder.ApplyConfiguration(new CompanyEntityConfiguration());
