@@ -66,12 +66,12 @@ namespace TestMaker.Identity.Seeding
         {
             // Existence is decided by e-mail, so an account whose e-mail has changed is created
             // again on the next run.
-            var sysAdmin = await _userManager.FindByEmailAsync(defaultUser.Email);
-            if (sysAdmin == null)
+            var user = await _userManager.FindByEmailAsync(defaultUser.Email);
+            if (user == null)
             {
                 // New accounts start active and are tied to the default company; all three dates
                 // use the same UTC moment.
-                sysAdmin = new TestMakerUserEntity
+                user = new TestMakerUserEntity
                 {
                     Id = defaultUser.Id,
                     UserName = defaultUser.UserName,
@@ -88,14 +88,14 @@ namespace TestMaker.Identity.Seeding
                 // The password must meet the configured rules; if it does not, CreateAsync returns
                 // a failed result, no user is created and seeding stops with Identity's errors. Only
                 // an account created here gets its role, so a later run changes nothing.
-                var result = await _userManager.CreateAsync(sysAdmin, pwd);
+                var result = await _userManager.CreateAsync(user, pwd);
                 if (!result.Succeeded)
                 {
                     throw new InvalidOperationException($"Seeding {defaultUser.Email} failed: "
                         + string.Join(" ", result.Errors.Select(w => w.Description)));
                 }
 
-                await _userManager.AddToRoleAsync(sysAdmin, roleName);
+                await _userManager.AddToRoleAsync(user, roleName);
             }
         }
     }
